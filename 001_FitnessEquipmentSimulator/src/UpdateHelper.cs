@@ -1,0 +1,7 @@
+using System;
+using System.Windows.Forms;
+
+namespace FitnessEquipmentSimulator
+{
+    public delegate void UpdateUiDelegate(object sender, EventArgs e);
+}

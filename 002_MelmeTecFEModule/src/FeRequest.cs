@@ -1,0 +1,58 @@
+using System.ComponentModel;
+
+namespace MelmeTec.FEModule
+{
+    [DisplayName("Command Request")]
+    public class FeRequest
+    {
+        //
+        // Summary:
+        //     The host can use Fitness Equipment - Specific Command / Response Message IDs to
+        //     control the operating mode of the ANT connection or so the Host can query the
+        //     state of the ANT connection. The host can assume ownership of the ANT connection
+        //     by sending configuration commands like assigning the channel and setting the
+        //     channel ID. The host can also query stored information related to the ANT connection
+        //     like the main ANT ID. The host can access other network services through the Request
+        //     data page and can use Custom Event Control Command to send data page encoded messages
+        //     to the FE for various types of FE Control.
+        //
+        // Remarks:
+        //     Fitness Equipment Specific Command/Response messaging creates a common interface for
+        //     Hosts to control and retrieve status from Fitness Equipment.
+
+        [DisplayName("Message Length")]
+        public byte MessageLength { get { return 3; } }
+        [DisplayName("Speed")]
+        public FeModule.FeMessageIds Command { get { return command; } set { command = value; } }
+
+        //
+        // Summary:
+        //     Encodes the specified byte array with the contents of this PCFE command/response.
+        //
+        // Parameters:
+        //   txBuffer:
+        //     Byte array where this PCFE command/response is encoded to. The length of the
+        //     array must be at least as long as the value returned by the 'MessageLength' property.
+        public void Encode(byte[] txBuffer)
+        {
+            txBuffer[0] = FeModule.FeResponseId;
+            txBuffer[1] = FeModule.CommandId;
+            txBuffer[2] = (byte)command;
+        }
+
+        //
+        // Summary:
+        //     Decodes the specified byte array and sets the values of this fitness equipment
+        //     command/response.
+        //
+        // Parameters:
+        //   rxBuffer:
+        //     Byte array to be decoded.
+        public void Decode(byte[] rxBuffer)
+        {
+            Command = (FeModule.FeMessageIds)rxBuffer[2];
+        }
+
+        private FeModule.FeMessageIds command;
+    }
+}
