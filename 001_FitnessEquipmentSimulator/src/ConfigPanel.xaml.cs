@@ -1,5 +1,4 @@
 using MelmeTec.FEModule;
-using MelmeTec.Profiles.FitnessEquipment;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -214,7 +213,7 @@ namespace FitnessEquipmentSimulator
                     break;
                 case ConfigurationState.HrPairingMode:
                     m_info.HrSelectionType = m_selected_HrType;
-                    if (m_info.HrSelectionType == FeManager.HrSelectionOptions.Proximity)
+                    if (m_info.HrSelectionType == FeManager.HrSelectionOptions.PROXIMITY)
                         ConfigState = ConfigurationState.RssiSettings;
                     else
                         ConfigState = ConfigurationState.FeMetrics;

@@ -1,6 +1,7 @@
 using System;
 using System.Timers;
 using MelmeTec.FEModule;
+using static MelmeTec.FEModule.FeModule;
 
 namespace FitnessEquipmentSimulator
 {

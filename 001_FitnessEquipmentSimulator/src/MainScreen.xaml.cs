@@ -101,12 +101,12 @@ namespace FitnessEquipmentSimulator
 
         public void PowerOn()
         {
-            // For INUSE or IDLE the selection type decides. If it is neither HRM nor LIST, State
+            // For INUSE or IDLE the selection type decides. If it is neither PROXIMITY nor LIST, State
             // is not assigned and the current screen stays, for example OFF.
             if ((MelmeTec.FEModule.FeModule.StateEvents.INUSE == m_info.State) || 
                 (MelmeTec.FEModule.FeModule.StateEvents.IDLE == m_info.State))
             {
-                if (FeManager.HrSelectionOptions.HRM == m_info.HrSelectionType)
+                if (FeManager.HrSelectionOptions.PROXIMITY == m_info.HrSelectionType)
                 {
                     State = ScreenState.HR;
                 }

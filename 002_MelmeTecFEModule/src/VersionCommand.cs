@@ -69,7 +69,7 @@ namespace MelmeTec.FEModule
         public override void Decode(byte[] rxBuffer)
         {
             Version = "";
-            for (int i = 0; i < rxBuffer.Length; i++)
+            for (int i = 1; i < rxBuffer.Length; i++)
             {
                 Version += (char)rxBuffer[i];
             }
