@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using ANT_Managed_Library;
-using FitnessEquipmentSimulator;
 using MelmeTec.FEModule;
 using Xunit;
 using static MelmeTec.FEModule.FeModule;

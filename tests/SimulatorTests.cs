@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using ANT_Managed_Library;
-using FitnessEquipmentSimulator;
 using MelmeTec.FEModule;
 using Xunit;
 using static MelmeTec.FEModule.FeModule;
