@@ -447,19 +447,13 @@ namespace FitnessEquipmentSimulator
         private void ui_rssiSearchingThreshold_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             sbyte value = (sbyte)ui_rssiSearchingThreshold.Value;
-            if (value != m_info.RssiThresholdSearching)
-            {
-                m_selected_RssiThresholdSearching = value;
-            }
+            m_selected_RssiThresholdSearching = value;
         }
 
         private void ui_rssiPairingThreshold_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             sbyte value = (sbyte)ui_rssiPairingThreshold.Value;
-            if (value != m_info.RssiThresholdPairing)
-            {
-                m_selected_RssiThresholdPairing = value;
-            }
+            m_selected_RssiThresholdPairing = value;
         }
 
         private void ui_textBox_MouseLeave(object sender, MouseEventArgs e)
