@@ -139,10 +139,17 @@ namespace FitnessEquipmentSimulator.Tests
             Assert.Equal(StateEvents.Reset, info.State);
             Assert.Equal("Ready", info.GetStateString());
 
+            info.Cadence = byte.MaxValue;
             info.InUse = true;
             Assert.Equal(StateEvents.Start, info.State);
             Assert.Equal("In Use", info.GetStateString());
             Assert.Equal(1, info.Speed);
+            for (int i = 0; i < 30 && info.Cadence == byte.MaxValue; i++)
+            {
+                Thread.Sleep(100);
+            }
+            // At the top the simulated cadence turns back down, without wrapping to 0.
+            Assert.Equal(byte.MaxValue - 1, info.Cadence);
             for (int i = 0; i < 30 && info.ElaspedTime == 0; i++)
             {
                 Thread.Sleep(100);

@@ -239,7 +239,7 @@ namespace FitnessEquipmentSimulator
         private void ui_fieldID_1_value_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value;
-            if (Int32.TryParse(ui_fieldID_1_value.Text, out value))
+            if (Int32.TryParse(ui_fieldID_1_value.Text, out value) && value >= 0)
             {
                 m_info.FieldID1Value = (UInt32)value; 
             }
@@ -248,7 +248,7 @@ namespace FitnessEquipmentSimulator
         private void ui_fieldID_2_value_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value;
-            if (Int32.TryParse(ui_fieldID_2_value.Text, out value))
+            if (Int32.TryParse(ui_fieldID_2_value.Text, out value) && value >= 0)
             {
                 m_info.FieldID2Value = (UInt32)value; 
             }
@@ -257,7 +257,7 @@ namespace FitnessEquipmentSimulator
         private void ui_fieldID_3_value_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value;
-            if (Int32.TryParse(ui_fieldID_3_value.Text, out value))
+            if (Int32.TryParse(ui_fieldID_3_value.Text, out value) && value >= 0)
             {
                 m_info.FieldID3Value = (UInt32)value; 
             }
@@ -266,7 +266,7 @@ namespace FitnessEquipmentSimulator
         private void ui_fieldID_4_value_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value;
-            if (Int32.TryParse(ui_fieldID_4_value.Text, out value))
+            if (Int32.TryParse(ui_fieldID_4_value.Text, out value) && value >= 0)
             {
                 m_info.FieldID4Value = (UInt32)value; 
             }
@@ -275,7 +275,7 @@ namespace FitnessEquipmentSimulator
         private void ui_fieldID_5_value_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value;
-            if (Int32.TryParse(ui_fieldID_5_value.Text, out value))
+            if (Int32.TryParse(ui_fieldID_5_value.Text, out value) && value >= 0)
             {
                 m_info.FieldID5Value = (UInt32)value; 
             }
@@ -284,7 +284,7 @@ namespace FitnessEquipmentSimulator
         private void ui_fieldID_6_value_TextChanged(object sender, TextChangedEventArgs e)
         {
             int value;
-            if (Int32.TryParse(ui_fieldID_6_value.Text, out value))
+            if (Int32.TryParse(ui_fieldID_6_value.Text, out value) && value >= 0)
             {
                 m_info.FieldID6Value = (UInt32)value; 
             }

@@ -27,20 +27,21 @@ namespace FitnessEquipmentSimulator
                     {
                         if (Visibility == Visibility.Visible)
                         {
-                            if (m_info.SelectedHr != null)
+                            HeartRateSensor selectedHr = m_info.SelectedHr;
+                            if (selectedHr != null)
                             {
                                 if (ui_loading.Visibility != Visibility.Hidden)
                                 {
                                     ui_loading.Visibility = Visibility.Hidden;
                                     ui_loading.StopTick();
                                 }
-                                ui_id.Content = m_info.SelectedHr.idString;
-                                if (m_info.SelectedHr.heartRate == FeManager.InvalidHeartRate || DateTime.Now.Subtract(m_info.SelectedHr.lastHeardFrom).TotalSeconds > HeartRateSensor.HeartRateTimeout)
+                                ui_id.Content = selectedHr.idString;
+                                if (selectedHr.heartRate == FeManager.InvalidHeartRate || DateTime.Now.Subtract(selectedHr.lastHeardFrom).TotalSeconds > HeartRateSensor.HeartRateTimeout)
                                     ui_hr.Content = "--";
                                 else
-                                    ui_hr.Content = m_info.SelectedHr.heartRate;
-                                ui_rssi.Content = m_info.SelectedHr.rssi;
-                                ui_type.Content = m_info.SelectedHr.GetTypeString();
+                                    ui_hr.Content = selectedHr.heartRate;
+                                ui_rssi.Content = selectedHr.rssi;
+                                ui_type.Content = selectedHr.GetTypeString();
                             }
                             else
                             {

@@ -283,7 +283,7 @@ namespace FitnessEquipmentSimulator
 
         private void SimulateCadence()
         {
-            if (Cadence > byte.MaxValue)
+            if (Cadence >= byte.MaxValue)
                 m_cadenceInc = (-1);
             else if (Cadence < 75)
                 m_cadenceInc = (1);

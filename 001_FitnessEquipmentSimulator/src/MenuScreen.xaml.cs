@@ -154,13 +154,13 @@ namespace FitnessEquipmentSimulator
                             int highlight = hrsList.IndexOf(options[m_highlight].getSensor());
                             if (highlight != -1)
                             {
-                                if (highlight != m_highlight)
+                                if (highlight != m_index + m_highlight)
                                 {
-                                    if (highlight < m_highlight)
+                                    if (highlight < m_index + m_highlight)
                                     {
-                                        if(m_index + highlight - m_highlight >= 0)
+                                        if(highlight - m_highlight >= 0)
                                         {
-                                            m_index -= m_highlight - highlight;
+                                            m_index = highlight - m_highlight;
                                         }
                                         else
                                         {

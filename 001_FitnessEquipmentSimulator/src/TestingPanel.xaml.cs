@@ -55,6 +55,8 @@ namespace FitnessEquipmentSimulator
             m_timer.Interval = 100;
             m_timer.Elapsed += new ElapsedEventHandler(Update);
             testState = State.Ready;
+            // Closing the application while Testing writes the footer and closes the file.
+            Dispatcher.ShutdownStarted += (sender, e) => Stop();
         }
 
         /// <summary>
@@ -252,7 +254,17 @@ namespace FitnessEquipmentSimulator
 
             // The file goes in the working directory, and an existing file with that name is
             // overwritten.
-            file = new StreamWriter("./" + fileName + ".txt");
+            try
+            {
+                file = new StreamWriter("./" + fileName + ".txt");
+            }
+            catch (Exception e)
+            {
+                // The run doesn't start, and the options stay open to pick another title.
+                testState = State.Ready;
+                MessageBox.Show(e.Message);
+                return;
+            }
             file.WriteLine(line);
             file.WriteLine("TITLE: " + fileName);
             file.WriteLine("DESCRIPTION: " + ui_description.Text);

@@ -75,6 +75,6 @@ namespace MelmeTec.FEModule
             }
         }
 
-        private string version;
+        private string version = "";
     }
 }
