@@ -1,5 +1,5 @@
 // Drives a fitness equipment module on the first ANT stick, as a caller of the library does:
-//   dotnet run --project 002_MelmeTecFEModule/example -- [equipment type] [heart rate]
+//   dotnet run --project MelmeTec.FEModule/example -- [equipment type] [heart rate]
 using System;
 using ANT_Managed_Library;
 using MelmeTec.FEModule;
