@@ -7,7 +7,7 @@ namespace FitnessEquipmentSimulator
 {
     internal class Information : FeManager
     {
-        public event Action<bool> GfitConfigurationChanged = (param0) => { };
+        public event Action<bool> GfitConfigurationChanged = (configured) => { };
 
         private const ushort DefaultSpeed = 1;
         private const int MillisecondsPerSecond = 1000;

@@ -89,8 +89,8 @@ namespace FitnessEquipmentSimulator
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    bool shutup = ui_alerts.IsChecked == true;
-                    if(shutup)
+                    bool isChecked = ui_alerts.IsChecked == true;
+                    if(isChecked)
                     {
                         if(testState == State.Testing)
                         {
@@ -118,8 +118,8 @@ namespace FitnessEquipmentSimulator
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    bool shutup = ui_connectedPackets.IsChecked == true;
-                    if(shutup)
+                    bool isChecked = ui_connectedPackets.IsChecked == true;
+                    if(isChecked)
                     {
                         if(testState == State.Testing)
                         {
@@ -128,8 +128,8 @@ namespace FitnessEquipmentSimulator
                         
                     }
 
-                    shutup = ui_sensorConnect.IsChecked == true;
-                    if(shutup)
+                    isChecked = ui_sensorConnect.IsChecked == true;
+                    if(isChecked)
                     {
                         if(testState == State.Testing)
                         {
@@ -153,8 +153,8 @@ namespace FitnessEquipmentSimulator
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    bool shutup = ui_scanPackets.IsChecked == true;
-                    if(shutup)
+                    bool isChecked = ui_scanPackets.IsChecked == true;
+                    if(isChecked)
                     {
                         if(testState == State.Testing)
                         {
