@@ -373,8 +373,7 @@ namespace FitnessEquipmentSimulator
             FeModule.FeMetricFieldIds value;
             if (Enum.TryParse(selected.Content.ToString(), out value))
             {
-                byte val = (byte)value;
-                m_info.FieldID1 = val;
+                m_info.FieldID1 = (byte)value;
             
             }
         }
@@ -386,8 +385,7 @@ namespace FitnessEquipmentSimulator
             FeModule.FeMetricFieldIds value;
             if (Enum.TryParse(selected.Content.ToString(), out value))
             {
-                byte val = (byte)value;
-                m_info.FieldID2 = val;
+                m_info.FieldID2 = (byte)value;
 
             }
         }
@@ -399,8 +397,7 @@ namespace FitnessEquipmentSimulator
             FeModule.FeMetricFieldIds value;
             if (Enum.TryParse(selected.Content.ToString(), out value))
             {
-                byte val = (byte)value;
-                m_info.FieldID3 = val;
+                m_info.FieldID3 = (byte)value;
 
             }
         }
@@ -412,8 +409,7 @@ namespace FitnessEquipmentSimulator
             FeModule.FeMetricFieldIds value;
             if (Enum.TryParse(selected.Content.ToString(), out value))
             {
-                byte val = (byte)value;
-                m_info.FieldID4 = val;
+                m_info.FieldID4 = (byte)value;
 
             }
         }
@@ -425,8 +421,7 @@ namespace FitnessEquipmentSimulator
             FeModule.FeMetricFieldIds value;
             if (Enum.TryParse(selected.Content.ToString(), out value))
             {
-                byte val = (byte)value;
-                m_info.FieldID5 = val;
+                m_info.FieldID5 = (byte)value;
 
             }
         }
@@ -438,22 +433,19 @@ namespace FitnessEquipmentSimulator
             FeModule.FeMetricFieldIds value;
             if (Enum.TryParse(selected.Content.ToString(), out value))
             {
-                byte val = (byte)value;
-                m_info.FieldID6 = val;
+                m_info.FieldID6 = (byte)value;
 
             }
         }
 
         private void ui_rssiSearchingThreshold_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            sbyte value = (sbyte)ui_rssiSearchingThreshold.Value;
-            m_selected_RssiThresholdSearching = value;
+            m_selected_RssiThresholdSearching = (sbyte)ui_rssiSearchingThreshold.Value;
         }
 
         private void ui_rssiPairingThreshold_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            sbyte value = (sbyte)ui_rssiPairingThreshold.Value;
-            m_selected_RssiThresholdPairing = value;
+            m_selected_RssiThresholdPairing = (sbyte)ui_rssiPairingThreshold.Value;
         }
 
         private void ui_textBox_MouseLeave(object sender, MouseEventArgs e)

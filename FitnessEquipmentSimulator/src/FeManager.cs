@@ -253,7 +253,7 @@ namespace FitnessEquipmentSimulator
             set
             {
                 m_hrSelectionType = value;
-                SendGFitCommand(() => m_fe.sendHrConfigurePairingMode((FeModule.PairingMode)(byte)value), value.ToString(), "Selection Mode");
+                SendGFitCommand(() => m_fe.sendHrConfigurePairingMode((FeModule.PairingMode)value), value.ToString(), "Selection Mode");
             }
         }
 
@@ -548,7 +548,7 @@ namespace FitnessEquipmentSimulator
 
         public void PairToHeartRateSensor(HeartRateSensor hrs)
         {
-            var id = new HrSetDeviceId() { DeviceId = hrs.id, Protocol = (FeModule.Protocol)((byte)hrs.type) };
+            var id = new HrSetDeviceId() { DeviceId = hrs.id, Protocol = (FeModule.Protocol)hrs.type };
             var result = SendGFitCommand(() => m_fe.sendHrSetDeviceId(id), hrs.idString, "Selecting Hr Sensor");
             if (result)
             {

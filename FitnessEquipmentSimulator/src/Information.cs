@@ -123,7 +123,7 @@ namespace FitnessEquipmentSimulator
 
             ElaspedTime = 0;
             m_powerTarget = ushort.MaxValue;
-            m_powerInc = 5;
+            m_powerInc = PowerIncMax;
             m_rnd = new Random();
         }
 
@@ -272,10 +272,10 @@ namespace FitnessEquipmentSimulator
 
         private void SimulateBikePower()
         {
-            if (BikePower < (m_powerTarget + 5) && BikePower >(m_powerTarget - 5))
-                m_powerTarget = (ushort)m_rnd.Next(100, ushort.MaxValue);
+            if (BikePower < (m_powerTarget + PowerIncMax) && BikePower >(m_powerTarget - PowerIncMax))
+                m_powerTarget = (ushort)m_rnd.Next(PowerRandomMin, ushort.MaxValue);
 
-            m_powerInc = (ushort)m_rnd.Next(1, 5);
+            m_powerInc = m_rnd.Next(1, PowerIncMax);
             if (BikePower > m_powerTarget)
                 m_powerInc *= (-1);
             BikePower += (ushort)m_powerInc;
@@ -283,10 +283,10 @@ namespace FitnessEquipmentSimulator
 
         private void SimulateCadence()
         {
-            if (Cadence >= byte.MaxValue)
-                m_cadenceInc = (-1);
-            else if (Cadence < 75)
-                m_cadenceInc = (1);
+            if (Cadence >= CadenceMax)
+                m_cadenceInc = -CadenceIncMag;
+            else if (Cadence < CadenceRandomMin)
+                m_cadenceInc = CadenceIncMag;
             Cadence += (byte)m_cadenceInc;
         }
     }

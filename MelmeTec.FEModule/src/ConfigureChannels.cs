@@ -79,7 +79,7 @@ namespace MelmeTec.FEModule
             else
             {
                 // Clear the bit
-                target =  (byte)((byte)((byte)255 & ~mask) & target);
+                target = (byte)(~mask & target);
             }
         }
 

@@ -46,7 +46,7 @@ namespace MelmeTec.FEModule
         //    value   - value of the data
         public void AddFEMetric(byte fieldID, uint value)
         {
-            Metrics.Add(new KeyValue((byte)fieldID, value));
+            Metrics.Add(new KeyValue(fieldID, value));
         }
 
         //

@@ -63,7 +63,7 @@ namespace MelmeTec.FEModule
         public override string ToString()
         {
             // For Key 3 and Value 500 this yields "3, 500".
-            return (String)(key.ToString() + ", " + Value.ToString());
+            return key.ToString() + ", " + Value.ToString();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
